@@ -76,9 +76,7 @@ namespace KNmRptieBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            ServiceWrapper<ServiceReference.IKNmRptieWCF> instanceB = new
-            ServiceWrapper<ServiceReference.IKNmRptieWCF>(valueA, valueB);
-            com = instanceB.Channel;
+            com = new ServiceWrapper<ServiceReference.IKNmRptieWCF>(valueA, valueB).Channel;
         }
 
 
@@ -148,7 +146,7 @@ if (Params is System.DBNull)
     Params = "";
 
 
-object[] arrParams = null;
+object[] arrParams;
 
 
 if (Params is System.Object[] && !(Params is System.DBNull))
@@ -200,7 +198,7 @@ catch (Exception ex)
 }
 public object AS_DataRequest(string ProviderName, object Data)
 {
-object[] arrData = new object[0];
+object[] arrData;
 
 
 if (!(Data is System.DBNull))
@@ -508,8 +506,7 @@ public int GenerarRMT(Object pDataIN)
 try
 {
     object[] arrDatosIN = (object[])pDataIN;
-    int retorno = com.GenerarRMT(arrDatosIN);
-    return retorno;
+    return com.GenerarRMT(arrDatosIN);
 }
 catch (System.ServiceModel.FaultException ex)
 {
@@ -554,9 +551,9 @@ catch (Exception ex)
 }
 public int EjecutarSQL(Object pDataIN, out Object pDataOUT, out string pStError)
 {
-object[] arrDatosIN = null;
-object[] arrDatosOut = null;
-int retorno = 0;
+object[] arrDatosIN;
+object[] arrDatosOut;
+int retorno;
 
 
 try
