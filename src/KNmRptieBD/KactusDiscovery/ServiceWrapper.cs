@@ -9,14 +9,14 @@ using System.Xml;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Canal WCF (net.tcp, sin seguridad) al servicio valueB del servidor valueA (host:puerto)
+    /// Canal WCF (net.tcp, sin seguridad) al servicio del servidor (host:puerto)
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string servicio)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                "net.tcp://" + valueA + "/" + valueB);
+                "net.tcp://" + servidor + "/" + servicio);
             KnownTypesSerializer.Apply(factory.Endpoint);
             Channel = factory.CreateChannel();
         }
