@@ -87,16 +87,16 @@ namespace KNmRptieServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            string user = pDataIN.Length > 0 ? pDataIN[0] as string : null;
+            string nombre = pDataIN.Length > 0 ? pDataIN[0] as string : null;
             string clave = pDataIN.Length > 1 ? pDataIN[1] as string : null;
-            if (string.IsNullOrEmpty(user) || string.IsNullOrEmpty(clave))
+            if (string.IsNullOrEmpty(nombre) || string.IsNullOrEmpty(clave))
             {
                 pDataOUT = new object[0];
                 pStError = "Usuario o clave no validos";
                 return 1;
             }
-            usuario = user;
-            pDataOUT = new object[] { user };
+            usuario = nombre;
+            pDataOUT = new object[] { nombre };
             pStError = "";
             return 0;
         }
